@@ -24,16 +24,17 @@ namespace DriverExtraction
 
             string destDir = strOutputFolder + Path.DirectorySeparatorChar + strOSSpecificDestinationFolder;
             bool bFound = false;
+            // Source folders and entry names are compared the Windows way, ignoring case.
+            string[] strArrSourcePrefix = Array.ConvertAll(strArrOSSpecificSourceFolder, strSourceFolder => strSourceFolder.Replace('/', '\\').TrimEnd('\\') + "\\");
 
             using (ZipArchive archive = ZipFile.OpenRead(strFullPath))
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
-                    // Entry names may use / or \; both are compared the Windows way, ignoring case.
+                    // Entry names may use / or \.
                     string entryName = entry.FullName.Replace('/', '\\');
-                    foreach (string strSourceFolder in strArrOSSpecificSourceFolder)
+                    foreach (string sourcePrefix in strArrSourcePrefix)
                     {
-                        string sourcePrefix = strSourceFolder.Replace('/', '\\').TrimEnd('\\') + "\\";
                         if (entryName.StartsWith(sourcePrefix, StringComparison.OrdinalIgnoreCase))
                         {
                             string relativePath = entryName.Substring(sourcePrefix.Length).Replace('\\', Path.DirectorySeparatorChar);
