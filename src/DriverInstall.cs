@@ -69,6 +69,7 @@ namespace DriverInstallPack
 
             
             string strDriverInstallStringFinal = sRdr.ReadToEnd();
+            sRdr.Close();
             string strBatchFileAbsoluteURI = MakeBatchFileURI(strOutTarget);
             
             // The template is written only when the batch file is absent, so each later call keeps
