@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Timers;
 using Utilities;
 
 namespace DriverInstallPack
