@@ -46,12 +46,8 @@ namespace DriverInstallPack
             string path32 = currentDir + Path.DirectorySeparatorChar + "DPInst\\x86\\DPInst.exe";
             string path64 = currentDir + Path.DirectorySeparatorChar + "DPInst\\x64\\DPInst.exe";
 
-            string dpinstPath32 = "DPInst.exe";
-
-            string dpInstOutTarget32 = Path.Combine(destDir32, dpinstPath32);
-
-            string dpinstPath64 = "DPInst.exe";
-            string dpInstOutTarget64 = Path.Combine(destDir64, dpinstPath64);
+            string dpInstOutTarget32 = Path.Combine(destDir32, "DPInst.exe");
+            string dpInstOutTarget64 = Path.Combine(destDir64, "DPInst.exe");
 
             FileIOOperations.ConstructNestedFoldersIfNeeded(destDir32);
             FileIOOperations.ConstructNestedFoldersIfNeeded(destDir64);
@@ -88,14 +84,12 @@ namespace DriverInstallPack
 
         public static string MakeBatchFileURI(string strOutTarget)
         {
-            string batchfileURI = strOutTarget + Path.DirectorySeparatorChar + "DellDrvrInstall.bat";
-            return batchfileURI;
+            return strOutTarget + Path.DirectorySeparatorChar + "DellDrvrInstall.bat";
         }
 
         public static string GetBatchFileContainingFolder(string strOutTarget)
         {
-            string batchFolder = strOutTarget + Path.DirectorySeparatorChar +  "RawDrivers";
-            return batchFolder;
+            return strOutTarget + Path.DirectorySeparatorChar + "RawDrivers";
         }
 
 
